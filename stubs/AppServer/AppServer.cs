@@ -43,11 +43,11 @@ namespace AppServer
 		{
 			ValidarSesion();
 			List<string> registros;
-			if ( !Proveedores.TryGetValue( ProviderName ?? "" , out registros ) )
+			if ( !Proveedores.TryGetValue( ProviderName , out registros ) )
 			{
 				if ( !crear )
 					throw new FaultException( "Proveedor desconocido: " + ProviderName );
-				registros = Proveedores[ProviderName ?? ""] = new List<string>();
+				registros = Proveedores[ProviderName] = new List<string>();
 			}
 			return registros;
 		}
@@ -64,7 +64,7 @@ namespace AppServer
 		{
 			lock ( Proveedores )
 			{
-				var registros = Proveedor( ProviderName , false ).Where( r => r.Contains( CommandText ?? "" ) );
+				var registros = Proveedor( ProviderName , false ).Where( r => r.Contains( CommandText ) );
 				if ( Count >= 0 )
 					registros = registros.Take( Count );
 				var lista = registros.ToList();
