@@ -324,12 +324,14 @@ namespace KNmPdiprBD
 
 		/// <summary>
 		/// Stores both values so InicializaServer can rebuild the channel later. Each call creates
-		/// a new channel and drops the reference to the old one without closing it.
+		/// a new channel and aborts the old one.
 		/// </summary>
 		public void Set_Appserver( string valueA, string valueB )
 		{
 			g_valueA = valueA;
 			g_valueB = valueB;
+			if ( com != null )
+				((System.ServiceModel.IClientChannel)com).Abort();
 			var svc = new KactusDiscovery.ServiceWrapper<ServiceReference.IAppServerWcfService>(valueA, valueB);
 			com = svc.Channel;
 		}

@@ -1,5 +1,6 @@
 using System;
 using System.Net;
+using System.Net.NetworkInformation;
 using System.Net.Sockets;
 using System.Runtime.InteropServices;
 using System.ServiceModel;
@@ -140,6 +141,10 @@ public class KNmPdiprTests
 		host = ServidorAplicaciones.Abrir( puerto );
 		var ex = Assert.Throws<COMException>( () => knm.Generic( DBNull.Value , out salida ) );
 		Assert.Contains( "El tiempo de inactividad ha sido superado" , ex.Message );
+
+		knm.Set_Appserver( "localhost" , puerto.ToString() );
+		knm.Set_Appserver( "localhost" , puerto.ToString() );
+		Assert.Single( IPGlobalProperties.GetIPGlobalProperties().GetActiveTcpConnections() , c => c.RemoteEndPoint.Port == puerto && c.State == TcpState.Established );
 		host.Abort();
 	}
 
