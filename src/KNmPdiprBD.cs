@@ -330,8 +330,7 @@ namespace KNmPdiprBD
 			g_valueB = valueB;
 			if ( com != null )
 				((System.ServiceModel.IClientChannel)com).Abort();
-			var svc = new KactusDiscovery.ServiceWrapper<ServiceReference.IAppServerWcfService>(valueA, valueB);
-			com = svc.Channel;
+			com = new KactusDiscovery.ServiceWrapper<ServiceReference.IAppServerWcfService>(valueA, valueB).Channel;
 		}
 
 		/// <summary>
@@ -425,8 +424,7 @@ namespace KNmPdiprBD
 		{
 			try
 			{
-				DateTime    _DateTime = com.BuscarFechaServidor();
-				return _DateTime;
+				return com.BuscarFechaServidor();
 			}
 			catch (System.ServiceModel.FaultException ex)
 			{
@@ -509,8 +507,7 @@ namespace KNmPdiprBD
 			try
 			{
 				object[] 	_DataIN = (object[])pDataIN;
-				int _ValRetorno = com.GenerarRMT( _DataIN );
-				return _ValRetorno;
+				return com.GenerarRMT( _DataIN );
 			}
 			catch (System.ServiceModel.FaultException ex)
 			{
